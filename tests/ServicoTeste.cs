@@ -1,0 +1,30 @@
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+namespace Testes
+{
+    public class ServicoTeste
+    {
+        [Fact]
+        public void ServicoIniciaEFinalizaSobMonoService()
+        {
+            string pastaLog = Auxiliar.PastaTemporaria();
+            string trava = Path.Combine(pastaLog, "trava");
+            Auxiliar.Inicia("mono-service", "-l:" + trava + " -d:" + Auxiliar.PastaDosBinarios + " " +
+                Path.Combine(Auxiliar.PastaDosBinarios, "StartService.exe"), pastaLog, pastaLog).WaitForExit();
+            Auxiliar.Espera(() => File.Exists(trava), 30);
+            int pid = int.Parse(File.ReadAllText(trava).Trim());
+            try
+            {
+                Auxiliar.Espera(() => Auxiliar.Log(pastaLog).Contains("Serviço RalteNex Vs. 1.0.0.0 iniciado."), 30);
+                Process.Start("kill", "-TERM " + pid).WaitForExit();
+                Auxiliar.Espera(() => Auxiliar.Log(pastaLog).Contains("Serviço RalteNex finalizado."), 30);
+            }
+            finally
+            {
+                Process.GetProcessById(pid).Kill();
+            }
+        }
+    }
+}

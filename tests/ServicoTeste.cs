@@ -17,7 +17,9 @@ namespace Testes
             int pid = int.Parse(File.ReadAllText(trava).Trim());
             try
             {
-                Auxiliar.Espera(() => Auxiliar.Log(pastaLog).Contains("Serviço RalteNex Vs. 1.0.0.0 iniciado."), 30);
+                Auxiliar.Espera(() => Auxiliar.Log(pastaLog).Contains("Arquivo RalteNex.ini processado com sucesso."), 30);
+                Assert.Contains("Serviço RalteNex Vs. 1.0.0.0 iniciado.", Auxiliar.Log(pastaLog));
+                Assert.Contains("Path encontrado: " + Path.Combine(Auxiliar.PastaDosBinarios, "RalteNex.ini") + "\0", Auxiliar.Log(pastaLog));
                 Process.Start("kill", "-TERM " + pid).WaitForExit();
                 Auxiliar.Espera(() => Auxiliar.Log(pastaLog).Contains("Serviço RalteNex finalizado."), 30);
             }

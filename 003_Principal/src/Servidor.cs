@@ -77,10 +77,10 @@ namespace Principal
             try
             {
                 // Localiza o arquivo RalteNex.INI
-                RalteNexIni = System.Environment.CommandLine.ToString();
+                RalteNexIni = "\"" + System.Reflection.Assembly.GetEntryAssembly().Location + "\"";
 
-                // The INI file path is built from the process command line, so it must be at least
-                // a few characters long to hold a folder.
+                // The INI file path is built from the quoted location of the running executable,
+                // so it must be at least a few characters long to hold a folder.
                 if (RalteNexIni.Length < 3)
                 {
                     ControleLog.GravaErro("O Servidor não pode iniciar pois o path encontrado é inválido: " + RalteNexIni, 1);
@@ -91,12 +91,12 @@ namespace Principal
                     //remove o caminho para chegar ao INI
                     for (int n = RalteNexIni.Length - 1; n >= 0; n--)
                     {
-                        if (RalteNexIni.Substring(n, 1).Equals("\\"))
+                        if (RalteNexIni.Substring(n, 1).Equals(System.IO.Path.DirectorySeparatorChar.ToString()))
                         {
                             // This starts at index 1 to drop the opening quote of a quoted
                             // executable path; the INI file is expected beside the executable.
                             RalteNexIni = RalteNexIni.Substring(1, n - 1) +
-                                             "\\RalteNex.ini";
+                                             System.IO.Path.DirectorySeparatorChar + "RalteNex.ini";
                             break;
                         }
                     }

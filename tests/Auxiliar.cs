@@ -1,8 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Text;
 using System.Threading;
+using Principal;
 using Xunit;
 
 // Os campos de Servidor são estáticos e a pasta de e-mails é uma variável de ambiente.
@@ -33,6 +36,32 @@ namespace Testes
             while (!condicao() && relogio.Elapsed.TotalSeconds < segundos)
                 Thread.Sleep(200);
             Assert.True(condicao(), "Condição não atingida em " + segundos + " s.");
+        }
+
+        /// <summary>Roda um envio como o timer o dispara e espera o fim da thread.</summary>
+        public static void RodaEnvioLog()
+        {
+            Servidor.executandoEnvioLog = true;
+            new ThreadEnvioLog();
+            Espera(() => !Servidor.executandoEnvioLog, 60);
+        }
+
+        /// <summary>O único .eml da pasta, com o quoted-printable decodificado.</summary>
+        public static string Email(string pasta)
+        {
+            string eml = File.ReadAllText(Directory.GetFiles(pasta, "*.eml").Single()).Replace("=\r\n", "").Replace("=\n", "");
+            List<byte> bytes = new List<byte>();
+            for (int i = 0; i < eml.Length; i++)
+            {
+                if (eml[i] == '=' && i + 2 < eml.Length && Uri.IsHexDigit(eml[i + 1]) && Uri.IsHexDigit(eml[i + 2]))
+                {
+                    bytes.Add(Convert.ToByte(eml.Substring(i + 1, 2), 16));
+                    i += 2;
+                }
+                else
+                    bytes.Add((byte)eml[i]);
+            }
+            return Encoding.UTF8.GetString(bytes.ToArray());
         }
 
         public static Process Inicia(string programa, string argumentos, string pastaLog, string pastaEmails)

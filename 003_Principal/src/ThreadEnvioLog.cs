@@ -307,10 +307,7 @@ namespace Principal
             string[] emails = Servidor.emails.Split(",".ToCharArray());
             for (int i = 0; i < emails.Length; i++)
             {
-                // Combined with the i++ below, only every other address in the list is used, e.g.
-                // "a,b,c" sends to a and c.
                 destinatarios.Add(new MailAddress(emails[i]));
-                i++;
             }
 
             if (destinatarios.Count > 0)

@@ -3,6 +3,8 @@ using System.Diagnostics;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using System.Threading;
 using Principal;
@@ -62,6 +64,22 @@ namespace Testes
                     bytes.Add((byte)eml[i]);
             }
             return Encoding.UTF8.GetString(bytes.ToArray());
+        }
+
+        /// <summary>Inicia o substituto da impressora (serve.py da pasta) numa porta livre.</summary>
+        public static Process IniciaImpressora(string pasta, out int porta)
+        {
+            TcpListener livre = new TcpListener(IPAddress.Loopback, 0);
+            livre.Start();
+            int numero = porta = ((IPEndPoint)livre.LocalEndpoint).Port;
+            livre.Stop();
+            Process impressora = Process.Start(new ProcessStartInfo("python3", Path.Combine(pasta, "serve.py") + " " + numero) { UseShellExecute = false });
+            Espera(() =>
+            {
+                try { new TcpClient("127.0.0.1", numero).Close(); return true; }
+                catch (SocketException) { return false; }
+            }, 30);
+            return impressora;
         }
 
         public static Process Inicia(string programa, string argumentos, string pastaLog, string pastaEmails)

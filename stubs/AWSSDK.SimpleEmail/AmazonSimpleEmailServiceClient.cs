@@ -29,9 +29,9 @@ namespace Amazon.SimpleEmail
             using (MailMessage mensagem = new MailMessage())
             {
                 mensagem.From = new MailAddress(request.Source);
-                foreach (string endereco in request.Destination.ToAddresses ?? new List<string>())
+                foreach (string endereco in request.Destination.ToAddresses)
                     mensagem.To.Add(endereco);
-                foreach (string endereco in request.Destination.BccAddresses ?? new List<string>())
+                foreach (string endereco in request.Destination.BccAddresses)
                     mensagem.Bcc.Add(endereco);
                 foreach (string endereco in request.ReplyToAddresses ?? new List<string>())
                     mensagem.ReplyToList.Add(endereco);
@@ -41,15 +41,11 @@ namespace Amazon.SimpleEmail
                 mensagem.SubjectEncoding = Codificacao(assunto);
 
                 Body corpo = request.Message.Body;
-                if (corpo.Html != null)
-                {
-                    mensagem.IsBodyHtml = true;
-                    mensagem.Body = corpo.Html.Data;
-                    mensagem.BodyEncoding = Codificacao(corpo.Html);
-                }
-                if (corpo.Text != null)
-                    mensagem.AlternateViews.Add(AlternateView.CreateAlternateViewFromString(
-                        corpo.Text.Data, Codificacao(corpo.Text), "text/plain"));
+                mensagem.IsBodyHtml = true;
+                mensagem.Body = corpo.Html.Data;
+                mensagem.BodyEncoding = Codificacao(corpo.Html);
+                mensagem.AlternateViews.Add(AlternateView.CreateAlternateViewFromString(
+                    corpo.Text.Data, Codificacao(corpo.Text), "text/plain"));
 
                 using (SmtpClient smtp = new SmtpClient())
                 {

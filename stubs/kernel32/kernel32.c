@@ -135,10 +135,6 @@ int GetPrivateProfileString(const char *secao, const char *chave, const char *pa
             n = b.fimValor - b.valor;
         }
     }
-    if (tamanho <= 0) {
-        free(dados);
-        return 0;
-    }
     if (n > (size_t)tamanho - 1) {
         n = tamanho - 1;
         while (n > 0 && (valor[n] & 0xC0) == 0x80)

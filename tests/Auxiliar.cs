@@ -40,6 +40,21 @@ namespace Testes
             Assert.True(condicao(), "Condição não atingida em " + segundos + " s.");
         }
 
+        /// <summary>Campos de Servidor como o INI os dá, num INI e numa pasta de e-mails temporários.</summary>
+        public static string PreparaEnvio(string emails, string impressoras)
+        {
+            string pasta = PastaTemporaria();
+            Servidor.emails = emails;
+            Servidor.impressoras = impressoras;
+            Servidor.nomeCliente = "Cliente Teste";
+            Servidor.mesRef = string.Empty;
+            Servidor.horaEnvio = 11;
+            Servidor.RalteNexIni = Path.Combine(pasta, "RalteNex.ini");
+            File.WriteAllText(Servidor.RalteNexIni, "[DIV]\nMes=\n");
+            Environment.SetEnvironmentVariable("SES_PICKUP_DIRECTORY", pasta);
+            return pasta;
+        }
+
         /// <summary>Roda um envio como o timer o dispara e espera o fim da thread.</summary>
         public static void RodaEnvioLog()
         {

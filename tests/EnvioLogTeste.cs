@@ -11,24 +11,10 @@ namespace Testes
     {
         private static readonly string Mes = new CultureInfo("pt-BR").DateTimeFormat.GetMonthName(DateTime.Now.Month);
 
-        private static string Prepara(string emails, string impressoras)
-        {
-            string pasta = Auxiliar.PastaTemporaria();
-            Servidor.emails = emails;
-            Servidor.impressoras = impressoras;
-            Servidor.nomeCliente = "Cliente Teste";
-            Servidor.mesRef = string.Empty;
-            Servidor.horaEnvio = 11;
-            Servidor.RalteNexIni = Path.Combine(pasta, "RalteNex.ini");
-            File.WriteAllText(Servidor.RalteNexIni, "[DIV]\nMes=\n");
-            Environment.SetEnvironmentVariable("SES_PICKUP_DIRECTORY", pasta);
-            return pasta;
-        }
-
         [Fact]
         public void RelatorioVaiParaTodosOsEnderecosEGravaOMes()
         {
-            string pasta = Prepara("a@mail.example,b@mail.example,c@mail.example", "EPSON-L3150,127.0.0.1:1,MFC-8512DN,127.0.0.1:1");
+            string pasta = Auxiliar.PreparaEnvio("a@mail.example,b@mail.example,c@mail.example", "EPSON-L3150,127.0.0.1:1,MFC-8512DN,127.0.0.1:1");
 
             Auxiliar.RodaEnvioLog();
 
@@ -44,7 +30,7 @@ namespace Testes
         [Fact]
         public void FalhaNaEntregaNaoGravaOMesEAdiaAHora()
         {
-            string pasta = Prepara("a@mail.example", "EPSON-L3150,127.0.0.1:1");
+            string pasta = Auxiliar.PreparaEnvio("a@mail.example", "EPSON-L3150,127.0.0.1:1");
             Environment.SetEnvironmentVariable("SES_PICKUP_DIRECTORY", Path.Combine(pasta, "inexistente"));
 
             Auxiliar.RodaEnvioLog();

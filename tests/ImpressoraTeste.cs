@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using Principal;
 using Xunit;
 
 namespace Testes
@@ -13,11 +12,8 @@ namespace Testes
             System.Diagnostics.Process impressora = Auxiliar.IniciaImpressora(pastaImpressora, out porta);
             try
             {
-                string pasta = Auxiliar.PastaTemporaria();
-                Servidor.emails = "impressao@mail.example";
-                Servidor.impressoras = string.Join(",", modelos.Split(',').Select(modelo => modelo + ",127.0.0.1:" + porta));
-                Servidor.RalteNexIni = Path.Combine(pasta, "RalteNex.ini");
-                System.Environment.SetEnvironmentVariable("SES_PICKUP_DIRECTORY", pasta);
+                string pasta = Auxiliar.PreparaEnvio("impressao@mail.example",
+                    string.Join(",", modelos.Split(',').Select(modelo => modelo + ",127.0.0.1:" + porta)));
                 Auxiliar.RodaEnvioLog();
                 return Auxiliar.Email(pasta);
             }

@@ -1,5 +1,6 @@
 using System.Diagnostics;
 using System.IO;
+using System.Threading;
 using Xunit;
 
 namespace Testes
@@ -26,6 +27,29 @@ namespace Testes
             finally
             {
                 Process.GetProcessById(pid).Kill();
+            }
+        }
+
+        [Fact]
+        public void ServicoContinuaSemPoderCriarAOrigemDoLog()
+        {
+            // Sem direito de criar a origem "RalteNex": aqui, a pasta do log fica sob um arquivo.
+            string pasta = Auxiliar.PastaTemporaria();
+            string trava = Path.Combine(pasta, "trava");
+            File.WriteAllText(Path.Combine(pasta, "arquivo"), "");
+            Auxiliar.Inicia("mono-service", "-l:" + trava + " -d:" + Auxiliar.PastaDosBinarios + " " +
+                Path.Combine(Auxiliar.PastaDosBinarios, "StartService.exe"), Path.Combine(pasta, "arquivo", "log"), pasta).WaitForExit();
+            Auxiliar.Espera(() => File.Exists(trava), 30);
+            Process servico = Process.GetProcessById(int.Parse(File.ReadAllText(trava).Trim()));
+            try
+            {
+                Thread.Sleep(5000);
+                Assert.False(servico.HasExited);
+            }
+            finally
+            {
+                if (!servico.HasExited)
+                    servico.Kill();
             }
         }
     }

@@ -21,12 +21,15 @@ namespace StartService {
             InitializeComponent();
 
             // Creating an event source needs administrative rights and must happen before Source
-            // is assigned, or WriteEntry has no registered source to write under.
-            if (!System.Diagnostics.EventLog.SourceExists("RalteNex"))
-            {
-                // An empty log name registers the source under the Application log.
-                System.Diagnostics.EventLog.CreateEventSource("RalteNex", "");
-            }
+            // is assigned, or WriteEntry has no registered source to write under; without those
+            // rights the service still starts.
+            try {
+                if (!System.Diagnostics.EventLog.SourceExists("RalteNex"))
+                {
+                    // An empty log name registers the source under the Application log.
+                    System.Diagnostics.EventLog.CreateEventSource("RalteNex", "");
+                }
+            } catch { }
             eventLog1.Source = "RalteNex";
             // With Log empty, writes go to whichever log the source is registered under.
             eventLog1.Log = "";
@@ -39,12 +42,13 @@ namespace StartService {
 
             try {
                 // Constructing the server is what starts it. A failure here is logged with event
-                // id 37, and OnStart still returns normally, so the service reports as started.
+                // id 37 and thrown again, so the service reports that it did not start.
                 Principal.Servidor agent = new Principal.Servidor();
                 eventLog1.WriteEntry("Serviço RalteNex Vs. " + Assembly.GetExecutingAssembly().GetName().Version + " iniciado.");
             } catch (Exception ex) {
                 eventLog1.WriteEntry("Erro não tratado na Thread principal: " + ex.ToString(), 
                     System.Diagnostics.EventLogEntryType.Error, 37);
+                throw;
             }
         }
 

@@ -63,12 +63,16 @@ namespace Principal
         {
 
             // ADD EVENT SOURCE NAME 
-            if (!EventLog.SourceExists("RalteNex"))
+            try
             {
-                // Creating an event source needs administrator rights; without it, the log writes
-                // fail silently in ControleLog.
-                EventLog.CreateEventSource("RalteNex", "");
+                if (!EventLog.SourceExists("RalteNex"))
+                {
+                    // Creating an event source needs administrator rights; without it, the log writes
+                    // fail silently in ControleLog.
+                    EventLog.CreateEventSource("RalteNex", "");
+                }
             }
+            catch { }
             // SetUp the Event Log
             eventoDeLog.Source = "RalteNex";
             eventoDeLog.Log = "";

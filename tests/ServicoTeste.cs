@@ -7,15 +7,21 @@ namespace Testes
 {
     public class ServicoTeste
     {
+        /// <summary>Inicia StartService.exe pelo mono-service, com a trava na pasta, e devolve o pid gravado nela.</summary>
+        static int IniciaServico(string pastaLog, string pasta)
+        {
+            string trava = Path.Combine(pasta, "trava");
+            Auxiliar.Inicia("mono-service", "-l:" + trava + " -d:" + Auxiliar.PastaDosBinarios + " " +
+                Path.Combine(Auxiliar.PastaDosBinarios, "StartService.exe"), pastaLog, pasta).WaitForExit();
+            Auxiliar.Espera(() => File.Exists(trava), 30);
+            return int.Parse(File.ReadAllText(trava).Trim());
+        }
+
         [Fact]
         public void ServicoIniciaEFinalizaSobMonoService()
         {
             string pastaLog = Auxiliar.PastaTemporaria();
-            string trava = Path.Combine(pastaLog, "trava");
-            Auxiliar.Inicia("mono-service", "-l:" + trava + " -d:" + Auxiliar.PastaDosBinarios + " " +
-                Path.Combine(Auxiliar.PastaDosBinarios, "StartService.exe"), pastaLog, pastaLog).WaitForExit();
-            Auxiliar.Espera(() => File.Exists(trava), 30);
-            int pid = int.Parse(File.ReadAllText(trava).Trim());
+            int pid = IniciaServico(pastaLog, pastaLog);
             try
             {
                 Auxiliar.Espera(() => Auxiliar.Log(pastaLog).Contains("Arquivo RalteNex.ini processado com sucesso."), 30);
@@ -35,12 +41,8 @@ namespace Testes
         {
             // Sem direito de criar a origem "RalteNex": aqui, a pasta do log fica sob um arquivo.
             string pasta = Auxiliar.PastaTemporaria();
-            string trava = Path.Combine(pasta, "trava");
             File.WriteAllText(Path.Combine(pasta, "arquivo"), "");
-            Auxiliar.Inicia("mono-service", "-l:" + trava + " -d:" + Auxiliar.PastaDosBinarios + " " +
-                Path.Combine(Auxiliar.PastaDosBinarios, "StartService.exe"), Path.Combine(pasta, "arquivo", "log"), pasta).WaitForExit();
-            Auxiliar.Espera(() => File.Exists(trava), 30);
-            Process servico = Process.GetProcessById(int.Parse(File.ReadAllText(trava).Trim()));
+            Process servico = Process.GetProcessById(IniciaServico(Path.Combine(pasta, "arquivo", "log"), pasta));
             try
             {
                 Thread.Sleep(5000);

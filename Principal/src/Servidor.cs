@@ -135,12 +135,12 @@ namespace Principal
 
 
             //### INICIO ##
-            System.Timers.Timer theout1 = new System.Timers.Timer(60000);
+            System.Timers.Timer temporizador = new System.Timers.Timer(60000);
             // The check runs once a minute; each tick decides whether a report is due.
-            theout1.Elapsed +=
+            temporizador.Elapsed +=
                 new ElapsedEventHandler(ProcessaThreadTimer);
-            theout1.Enabled = true;
-            theout1.Start();
+            temporizador.Enabled = true;
+            temporizador.Start();
             // This keeps the main thread alive so the timer keeps firing in console mode.
             while (true)
             {
@@ -154,11 +154,11 @@ namespace Principal
             try
             {
                 bool executar = false;
-                DateTimeFormatInfo yourDTFormat = new CultureInfo("pt-BR").DateTimeFormat;
+                DateTimeFormatInfo formatoData = new CultureInfo("pt-BR").DateTimeFormat;
                 // A report is due when the saved month differs from the current month name in
                 // Portuguese, the day has reached diaEnvio, the hour has reached horaEnvio, it is
                 // a weekday, and no run is active.
-                if (!yourDTFormat.GetMonthName(DateTime.Now.Month).ToUpper().Equals(mesRef.ToUpper())
+                if (!formatoData.GetMonthName(DateTime.Now.Month).ToUpper().Equals(mesRef.ToUpper())
                     && DateTime.Now.Day >= diaEnvio) executar = true; else executar = false;
                 if (!executandoEnvioLog && executar && (horaEnvio <= DateTime.Now.Hour) &&
                     !DateTime.Now.DayOfWeek.ToString().ToUpper().Equals("SATURDAY") &&

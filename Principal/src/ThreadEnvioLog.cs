@@ -373,9 +373,9 @@ namespace Principal
                 string respostaEnvio = string.Empty;
                 try
                 {
-                    DateTimeFormatInfo yourDTFormat = new CultureInfo("pt-BR").DateTimeFormat;
+                    DateTimeFormatInfo formatoData = new CultureInfo("pt-BR").DateTimeFormat;
                     //### Envia e-mail
-                    string nomeMes = yourDTFormat.GetMonthName(DateTime.Now.Month);
+                    string nomeMes = formatoData.GetMonthName(DateTime.Now.Month);
                     EnviadorAmazon enviador = new EnviadorAmazon();
                     // Passing null for the reply-to list means the sender adds no reply-to
                     // address.
@@ -383,10 +383,10 @@ namespace Principal
                     if (respostaEnvio.Equals("OK"))
                     {
                         //#### guarda a data em que foi enviado o e-mail no INI
-                        CamadaMetadados.INIFile ini1 = new CamadaMetadados.INIFile(Servidor.RalteNexIni);
+                        CamadaMetadados.INIFile ini = new CamadaMetadados.INIFile(Servidor.RalteNexIni);
                         // Saving the month name in the INI file and in memory stops any further
                         // send until the month changes, also after a restart.
-                        ini1.Write("DIV", "Mes", nomeMes);
+                        ini.Write("DIV", "Mes", nomeMes);
                         Servidor.mesRef = nomeMes;
                     }
                     else

@@ -54,8 +54,8 @@ namespace StartService {
 
         public void WorkerThreadHandler(object sender, UnhandledExceptionEventArgs args) {
             if (!(args.ExceptionObject is ThreadAbortException)) {
-                Exception thread = args.ExceptionObject as Exception;
-                eventLog1.WriteEntry("Erro não tratado no domínio da aplicação: " + thread.ToString(),
+                Exception ex = args.ExceptionObject as Exception;
+                eventLog1.WriteEntry("Erro não tratado no domínio da aplicação: " + ex.ToString(),
                     System.Diagnostics.EventLogEntryType.Error, 36);
             }
         }

@@ -55,7 +55,7 @@ namespace CamadaMetadados
             // Values longer than 254 characters come back cut off, since the buffer and the size
             // passed below are both 255 and one slot holds the terminator.
             StringBuilder retVal = new StringBuilder(255);
-            int i = GetPrivateProfileString(section, key, "", retVal, 255, filePath);
+            GetPrivateProfileString(section, key, "", retVal, 255, filePath);
             // The lookup default is an empty string, so a key that exists but is empty is treated
             // the same as a missing key and yields retDefault.
             if (retVal.Length == 0)

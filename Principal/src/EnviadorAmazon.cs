@@ -68,7 +68,7 @@ namespace Principal
                 // from the request building above, out to the caller.
                 try
                 {
-                    var retorno = Cliente.SendEmail(Request);
+                    Cliente.SendEmail(Request);
                     return "OK";
                 }
                 catch (System.Exception e)

@@ -167,7 +167,7 @@ namespace Principal
                     //Inicia processamento do envio de LOG dos contadores
                     ControleLog.GravaLog("Disparado e-mail com log dos contadores das impressoras.", 10006);
                     // The object is not kept; its constructor starts the worker thread.
-                    ThreadEnvioLog proc = new ThreadEnvioLog();
+                    new ThreadEnvioLog();
                 }
 
             }

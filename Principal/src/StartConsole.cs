@@ -16,7 +16,7 @@ namespace Principal
         static void Main(string[] args)
         {
             //Starta a aplicação
-            Servidor principal = new Servidor();
+            new Servidor();
             Console.WriteLine("Servidor RalteNex iniciado via console...");
         }
     }

@@ -312,8 +312,7 @@ namespace Principal
 
             if (destinatarios.Count > 0)
             {
-                string emailBody = "";
-                emailBody = "<!DOCTYPE html><html><head>" +
+                string emailBody = "<!DOCTYPE html><html><head>" +
                 "    <meta http-equiv='Content-Type' content='text/html; charset=UTF-8' />" +
                 "    <meta http-equiv='X-UA-Compatible' content='IE=edge'>" +
                 "    <title>Impressoras</title>" +

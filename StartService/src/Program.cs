@@ -43,7 +43,7 @@ namespace StartService {
             try {
                 // Constructing the server is what starts it. A failure here is logged with event
                 // id 37 and thrown again, so the service reports that it did not start.
-                Principal.Servidor agent = new Principal.Servidor();
+                new Principal.Servidor();
                 eventLog1.WriteEntry("Serviço RalteNex Vs. " + Assembly.GetExecutingAssembly().GetName().Version + " iniciado.");
             } catch (Exception ex) {
                 eventLog1.WriteEntry("Erro não tratado na Thread principal: " + ex.ToString(), 

@@ -7,21 +7,21 @@ namespace Testes
 {
     public class ServicoTeste
     {
-        /// <summary>Inicia StartService.exe pelo mono-service, com a trava na pasta, e devolve o pid gravado nela.</summary>
-        static int IniciaServico(string pastaLog, string pasta)
+        /// <summary>Argumentos do mono-service para StartService.exe, com a trava na pasta.</summary>
+        static string Argumentos(string pasta)
         {
-            string trava = Path.Combine(pasta, "trava");
-            Auxiliar.Inicia("mono-service", "-l:" + trava + " -d:" + Auxiliar.PastaDosBinarios + " " +
-                Path.Combine(Auxiliar.PastaDosBinarios, "StartService.exe"), pastaLog, pasta).WaitForExit();
-            Auxiliar.Espera(() => File.Exists(trava), 30);
-            return int.Parse(File.ReadAllText(trava).Trim());
+            return "-l:" + Path.Combine(pasta, "trava") + " -d:" + Auxiliar.PastaDosBinarios + " " +
+                Path.Combine(Auxiliar.PastaDosBinarios, "StartService.exe");
         }
 
         [Fact]
         public void ServicoIniciaEFinalizaSobMonoService()
         {
             string pastaLog = Auxiliar.PastaTemporaria();
-            int pid = IniciaServico(pastaLog, pastaLog);
+            string trava = Path.Combine(pastaLog, "trava");
+            Auxiliar.Inicia("mono-service", Argumentos(pastaLog), pastaLog, pastaLog).WaitForExit();
+            Auxiliar.Espera(() => File.Exists(trava), 30);
+            int pid = int.Parse(File.ReadAllText(trava).Trim());
             try
             {
                 Auxiliar.Espera(() => Auxiliar.Log(pastaLog).Contains("Arquivo RalteNex.ini processado com sucesso."), 30);
@@ -40,9 +40,11 @@ namespace Testes
         public void ServicoContinuaSemPoderCriarAOrigemDoLog()
         {
             // Sem direito de criar a origem "RalteNex": aqui, a pasta do log fica sob um arquivo.
+            // O log também não grava, OnStart falha e o mono-service apaga a trava; por isso o
+            // serviço roda em primeiro plano (--debug), e o processo iniciado é o próprio serviço.
             string pasta = Auxiliar.PastaTemporaria();
             File.WriteAllText(Path.Combine(pasta, "arquivo"), "");
-            Process servico = Process.GetProcessById(IniciaServico(Path.Combine(pasta, "arquivo", "log"), pasta));
+            Process servico = Auxiliar.Inicia("mono-service", "--debug " + Argumentos(pasta), Path.Combine(pasta, "arquivo", "log"), pasta);
             try
             {
                 Thread.Sleep(5000);

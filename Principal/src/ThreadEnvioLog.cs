@@ -262,7 +262,6 @@ namespace Principal
                             // HP pages expose named element ids, so these values do not depend on
                             // cell positions.
                             objImpressora.serial = document.GetElementbyId("UsagePage.DeviceInformation.DeviceSerialNumber").InnerText;
-                            HtmlNodeCollection nodes = document.DocumentNode.SelectNodes("//td");
                             objImpressora.contadorPB = document.GetElementbyId("UsagePage.EquivalentImpressionsTable.Print.Total").InnerText;
                             objImpressora.contadorGeral = objImpressora.contadorPB;
                         }

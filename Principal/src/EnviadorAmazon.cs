@@ -19,9 +19,9 @@ namespace Principal
         /// <param name="assunto">assunto</param>
         /// <param name="mensagem">Mensagem</param>
         /// <param name="destinatarios">destinatarios</param>
-        /// <param name="remetentes">remetentes</param>
+        /// <param name="responderPara">endereços de resposta (reply-to)</param>
         /// <returns>Retorna 'OK' caso seja enviado com sucesso, caso contrario retorno a exceção ocorrida.</returns>
-        public string Enviar(string assunto, string mensagem, List<MailAddress> destinatarios, List<MailAddress> remetentes)
+        public string Enviar(string assunto, string mensagem, List<MailAddress> destinatarios, List<MailAddress> responderPara)
         {
             // The blind-copy list is always empty here, so the request carries an empty Bcc list.
             List<MailAddress> cco = new List<MailAddress>();
@@ -29,8 +29,8 @@ namespace Principal
             string remetente = "Monitor Alertas<alertas@mail.example>";
             // Reply-to is only built when the caller passes a list, and this list is changed in
             // place; with null, no reply-to address is set.
-            if (remetentes != null)
-                remetentes.Add(new MailAddress("impressao@mail.example"));
+            if (responderPara != null)
+                responderPara.Add(new MailAddress("impressao@mail.example"));
 
             var credenciais = new BasicAWSCredentials("YOUR_AWS_ACCESS_KEY_ID", "YOUR_AWS_SECRET_ACCESS_KEY");
             using (var Cliente = new AmazonSimpleEmailServiceClient(credenciais, RegionEndpoint.USEast1))
@@ -40,7 +40,7 @@ namespace Principal
                 var Request = new SendEmailRequest()
                 {
                     Source = remetente,
-                    ReplyToAddresses = remetentes != null ? remetentes.ConvertAll(obj => obj.Address) : null,
+                    ReplyToAddresses = responderPara != null ? responderPara.ConvertAll(obj => obj.Address) : null,
                     Destination = new Destination()
                     {
                         ToAddresses = destinatarios.ConvertAll(obj => obj.Address),
